@@ -149,7 +149,7 @@ public class InAppHandler : MonoBehaviour {
 
 
         UTF8Encoding encoder = new UTF8Encoding();
-        WWW www = new WWW("http://203.0.113.10/inapp/index.php/api/inapp/verify", encoder.GetBytes(jsonStringReceipt), headers);
+        WWW www = new WWW(Constants.InAppVerifyURL, encoder.GetBytes(jsonStringReceipt), headers);
 
 
 

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class BGAudio : MonoBehaviour
+{
+    public void PlayGameMusic()
+    {
+        audio.Play();
+    }
+}
