@@ -23,8 +23,9 @@ public class StoreScene
         music.AddComponent<AudioSource>();
         music.AddComponent<BGAudio>();
         GameObject topBar = new GameObject("TopBar");
-        setField(topBar.AddComponent<TopBarScript>(), "CashText", CashText);
-        setField(topBar.GetComponent<TopBarScript>(), "GoldText", GoldText);
+        TopBarScript bar = topBar.AddComponent<TopBarScript>();
+        setField(bar, "CashText", CashText);
+        setField(bar, "GoldText", GoldText);
         GameObject hud = new GameObject("HUD");
         setField(hud.AddComponent<HUDScript>(), "BulletText", BulletText);
         GameObject screen = new GameObject("InAppScreen");
