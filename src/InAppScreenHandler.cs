@@ -150,7 +150,7 @@ public class InAppScreenHandler : MonoBehaviour
         yield return new WaitForSeconds(1f);
     }
 
-    IEnumerator HideGoldPaneAnim()
+    IEnumerator HideGoldPanelAnim()
     {
         Constant.Current_Scene = Constant.Scenes.Store;
         GoldPanel.SetActive(false);
@@ -163,7 +163,7 @@ public class InAppScreenHandler : MonoBehaviour
 
     public void hideGoldPanel()
     {
-        StartCoroutine(HideGoldPaneAnim());
+        StartCoroutine(HideGoldPanelAnim());
     }
 
     void removeADs()
