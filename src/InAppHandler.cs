@@ -133,11 +133,11 @@ public class InAppHandler : MonoBehaviour {
 
     public WWW verifyReceiptForAndroid(string purchaseData, string signature)
     {
-        string mhashValue = CalculateMD5Hash(purchaseData);
+        string hashValue = CalculateMD5Hash(purchaseData);
 
-        string encodedR = WWW.EscapeURL(purchaseData);
+        string encodedReceipt = WWW.EscapeURL(purchaseData);
 
-        string jsonStringReceipt = string.Format("\"api_key\" : {0}, \"game_package\" : {1} , \"hash\" : {2} , \"signature\" : {3} , \"signed_data\" : {4}", "\"YOUR_API_KEY\"", "\"com.example.game\"", "\"" + mhashValue + "\"", "\"" + signature + "\"", "\"" + encodedR + "\"");
+        string jsonStringReceipt = string.Format("\"api_key\" : {0}, \"game_package\" : {1} , \"hash\" : {2} , \"signature\" : {3} , \"signed_data\" : {4}", "\"YOUR_API_KEY\"", "\"com.example.game\"", "\"" + hashValue + "\"", "\"" + signature + "\"", "\"" + encodedReceipt + "\"");
         jsonStringReceipt = string.Format("{{{0}}}", jsonStringReceipt);
 
         Debug.LogError("verifyReceipt: request prepared");
